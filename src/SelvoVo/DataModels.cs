@@ -130,6 +130,8 @@ namespace SelvoVo
 
             { "msgMetaDataRequirement", "Your memoQ server doesn't have the meta data requirement." },
             { "msgMetaDataRequirement2", "Please config your memoQ server first." },
+            { "Formatting_Tags_Delivered_with_Source", "Formatting and tags delivered with the source" },
+            { "Formatting_Tags_Delivered_Untagged", "Formatting and tags not delivered (untagged)" },
         };
 
 

@@ -6,6 +6,7 @@ using MemoQ.Addins.Common.DataStructures;
 
 using System.Web.Script.Serialization;
 using MemoQ.Addins.Common.Utils;
+using DemoMTPlugin;
 
 namespace SelvoVo
 {
@@ -46,11 +47,8 @@ namespace SelvoVo
                 // segments are never sent on.
                 if (Common.stripTags(src).Trim() != "")
                 {
-
-                    // This overload passes the source text through unchanged and makes no service
-                    // call.
-                    string res = src;
-                    translationResult.Translation = createSegmentFromResult(segm, res, options.GeneralSettings.FormattingAndTagUsage);
+                    // Other text goes to the configured service through the batch overload.
+                    translationResult = TranslateCorrectSegment(new[] { segm }, new[] { tmSource }, new[] { tmTarget })[0] ?? translationResult;
                 }
                 else
                 {
