@@ -58,9 +58,12 @@ class Program
                     ? new[] { session.TranslateCorrectSegment(segment(string.Join(" ", args.Skip(3))), null, null) }
                     : session.TranslateCorrectSegment(args.Skip(3).Select(segment).ToArray(), null, null);
                 foreach (TranslationResult result in results)
-                    Console.WriteLine(result == null ? "(no translation)"
-                        : result.Exception != null ? "Error: " + result.Exception.GetBaseException().Message
-                        : result.Translation.PlainText);
+                {
+                    if (result != null && result.Exception != null)
+                        Console.WriteLine("Error: " + result.Exception.GetBaseException().Message);
+                    else
+                        Console.WriteLine(result != null && result.Translation != null ? result.Translation.PlainText : "(no translation)");
+                }
                 Console.WriteLine("SmallIcon: " + engine.SmallIcon.Size);
             }
             return 0;
