@@ -20,20 +20,19 @@ namespace SelvoVo
         public string[] SupportedLanguages;
         public FormattingAndTagsUsageOption FormattingAndTagUsage;
         public string UserName;
-        public string Password;
         public string Organization;
         public string Engine;
         public WeldaToGeneralSettings()
         {
             SupportedLanguages = new string[0];
             UserName = string.Empty;
-            Password = string.Empty;
             Organization = string.Empty;
             Engine = string.Empty;
         }
     }
 
     public class WeldaToSecureSetting {
+        public string Password;
         public string Activation;
         public string Baidu_APP_ID;
         public string Baidu_SECRET_KEY;
@@ -41,6 +40,7 @@ namespace SelvoVo
         public string TENCENT_SECRET_ID;
         public string TENCENT_SECRET_KEY;
         public  WeldaToSecureSetting() {
+            Password = string.Empty;
             Activation = string.Empty;
             Baidu_APP_ID = string.Empty;
             Baidu_SECRET_KEY = string.Empty;

@@ -62,7 +62,7 @@ namespace SelvoVo
             this.Text = "GaltaLin MT" + " (" + Common.productversion;
 
             tbUserName.Text = Options.GeneralSettings.UserName;
-            tbPassword.Text = Options.GeneralSettings.Password;
+            tbPassword.Text = Options.SecureSettings.Password;
             tbOrganization.Text =  Options.GeneralSettings.Organization;
 
             tbUserName.SelectionStart = tbUserName.Text.Length;
@@ -142,12 +142,15 @@ namespace SelvoVo
                 AuthReq.ContentType = "application/json";
                 AuthReq.UserAgent = null;
                 AuthReq.Timeout = 10000;
-                HttpWebResponse tencentResp = (HttpWebResponse)AuthReq.GetResponse();
-                Stream stream = tencentResp.GetResponseStream();
-                StreamReader myStreamReader = new StreamReader(stream, Encoding.GetEncoding("UTF-8"));
-                string retString = myStreamReader.ReadToEnd();
-                myStreamReader.Close();
-                stream.Close();
+                string retString;
+                using (HttpWebResponse tencentResp = (HttpWebResponse)AuthReq.GetResponse())
+                {
+                    Stream stream = tencentResp.GetResponseStream();
+                    StreamReader myStreamReader = new StreamReader(stream, Encoding.GetEncoding("UTF-8"));
+                    retString = myStreamReader.ReadToEnd();
+                    myStreamReader.Close();
+                    stream.Close();
+                }
 
                 Auth_Return tmpdata = (Auth_Return)JSSerializer.Deserialize<Auth_Return>(retString);
                 if (tmpdata.Activation != null)
@@ -157,7 +160,7 @@ namespace SelvoVo
                         result.LoginSuccessful = true;
                         result.SupportedLanguages = new List<string>() { "BAIDU", "MICROSOFT", "WATSON", "YANDEX", "GOOGLE", "TENCENT" };
                         Options.GeneralSettings.UserName = result.UserName;
-                        Options.GeneralSettings.Password = result.Password;
+                        Options.SecureSettings.Password = result.Password;
                         Options.GeneralSettings.Organization = result.Organization;
                         Options.GeneralSettings.Engine = result.Engine;
                         Options.GeneralSettings.SupportedLanguages = result.SupportedLanguages.ToArray();
@@ -173,7 +176,7 @@ namespace SelvoVo
                     else
                     {
                         Options.GeneralSettings.UserName = result.UserName;
-                        Options.GeneralSettings.Password = result.Password;
+                        Options.SecureSettings.Password = result.Password;
                         Options.GeneralSettings.Organization = result.Organization;
                         Options.GeneralSettings.Engine = result.Engine;
                         Options.GeneralSettings.SupportedLanguages = result.SupportedLanguages.ToArray();
@@ -190,7 +193,7 @@ namespace SelvoVo
                 else
                 {
                     Options.GeneralSettings.UserName = result.UserName;
-                    Options.GeneralSettings.Password = result.Password;
+                    Options.SecureSettings.Password = result.Password;
                     Options.GeneralSettings.Organization = result.Organization;
                     Options.GeneralSettings.Engine = result.Engine;
                     Options.GeneralSettings.SupportedLanguages = result.SupportedLanguages.ToArray();
@@ -203,10 +206,11 @@ namespace SelvoVo
                     Options.SecureSettings.TENCENT_SECRET_KEY = "";
                     MessageBox.Show("Sorry, GaltaLin MT is not activated. Please contact the GaltaLin MT administrator to activate the plugin", "Note", MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
                 }
+                this.DialogResult = DialogResult.OK;
             }
             catch (Exception ex)
             {
-                throw ex;
+                MessageBox.Show(ex.Message, "Note", MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
             }
             finally
             {
@@ -277,7 +281,7 @@ namespace SelvoVo
             // btnOK
             // 
             this.btnOK.Anchor = ((System.Windows.Forms.AnchorStyles)((System.Windows.Forms.AnchorStyles.Bottom | System.Windows.Forms.AnchorStyles.Left)));
-            this.btnOK.DialogResult = System.Windows.Forms.DialogResult.OK;
+            this.btnOK.DialogResult = System.Windows.Forms.DialogResult.None;
             this.btnOK.Location = new System.Drawing.Point(47, 225);
             this.btnOK.Name = "btnOK";
             this.btnOK.Size = new System.Drawing.Size(75, 21);

@@ -46,6 +46,30 @@ namespace SelvoVo.Tests
             }
         }
 
+        /// <summary>Lets the first request reach the services; later ones find nothing listening.</summary>
+        public class FirstRequestOnlyProxy : IWebProxy
+        {
+            private readonly IWebProxy services;
+            private int requests;
+
+            public FirstRequestOnlyProxy(IWebProxy services)
+            {
+                this.services = services;
+            }
+
+            public ICredentials Credentials { get; set; }
+
+            public Uri GetProxy(Uri destination)
+            {
+                return requests++ == 0 ? services.GetProxy(destination) : new Uri("http://127.0.0.1:1/");
+            }
+
+            public bool IsBypassed(Uri host)
+            {
+                return false;
+            }
+        }
+
         public static SelvoVoDirector Director(Environment environment = null)
         {
             var director = new SelvoVoDirector();
@@ -57,8 +81,8 @@ namespace SelvoVo.Tests
         public static PluginSettings Settings(string engine, string activation = "Y", string organization = "acme", string key = "key")
         {
             return new WeldaToOptions(
-                new WeldaToGeneralSettings { UserName = "user", Password = "pass", Organization = organization, Engine = engine },
-                new WeldaToSecureSetting { Activation = activation, Baidu_APP_ID = "bapp", Baidu_SECRET_KEY = "b" + key, TENCENT_SECRET_ID = "tid", TENCENT_SECRET_KEY = "t" + key }
+                new WeldaToGeneralSettings { UserName = "user", Organization = organization, Engine = engine },
+                new WeldaToSecureSetting { Password = "pass", Activation = activation, Baidu_APP_ID = "bapp", Baidu_SECRET_KEY = "b" + key, TENCENT_SECRET_ID = "tid", TENCENT_SECRET_KEY = "t" + key }
             ).GetSerializedSettings();
         }
 

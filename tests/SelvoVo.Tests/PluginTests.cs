@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
+using System.Net;
 using System.Windows.Forms;
 using DemoMTPlugin;
 using MemoQ.Addins.Common.DataStructures;
@@ -88,6 +89,8 @@ namespace SelvoVo.Tests
                 form.Controls["tbOrganization"].Text = organization;
                 ((ComboBox)form.Controls["cbEngine"]).SelectedIndex = 2;
                 ((Button)form.Controls["btnOK"]).PerformClick();
+                if (form.DialogResult == DialogResult.None)
+                    ((Button)form.Controls["btnCancel"]).PerformClick();
             });
         }
 
@@ -100,7 +103,8 @@ namespace SelvoVo.Tests
             Assert.Contains(NotActivated, Assert.Single(notes));
             Assert.Equal(1, environment.AvailabilityChanges);
             var options = new WeldaToOptions(returned);
-            Assert.Equal(new[] { "alice", "secret", "acme", EngineName.Aloe }, new[] { options.GeneralSettings.UserName, options.GeneralSettings.Password, options.GeneralSettings.Organization, options.GeneralSettings.Engine });
+            Assert.Equal(new[] { "alice", "secret", "acme", EngineName.Aloe }, new[] { options.GeneralSettings.UserName, options.SecureSettings.Password, options.GeneralSettings.Organization, options.GeneralSettings.Engine });
+            Assert.DoesNotContain("secret", returned.GeneralSettings);
             Assert.Equal(new[] { "", "", "" }, new[] { options.SecureSettings.Activation, options.SecureSettings.Baidu_SECRET_KEY, options.SecureSettings.TENCENT_SECRET_KEY });
 
             notes.Clear();
@@ -117,11 +121,32 @@ namespace SelvoVo.Tests
         public void Options_RefusesEmptyFieldsAndUnknownOrganization(string user, string password, string organization, string note)
         {
             var notes = new List<string>();
+            var environment = new Host.Environment();
             PluginSettings stored = Host.Settings(EngineName.Tencet);
-            PluginSettings returned = EditOptions(new Host.Environment(), stored, notes, user, password, organization);
+            PluginSettings returned = EditOptions(environment, stored, notes, user, password, organization);
             Assert.Equal(note, Assert.Single(notes));
-            Assert.Equal(stored.GeneralSettings, returned.GeneralSettings);
-            Assert.Equal(stored.SecureSettings, returned.SecureSettings);
+            Assert.Same(stored, returned);
+            Assert.Equal(0, environment.AvailabilityChanges);
+        }
+
+        [Fact]
+        public void Options_PortalUnreachableAtLoginShowsTheErrorAndKeepsTheDialogOpen()
+        {
+            var notes = new List<string>();
+            var environment = new Host.Environment();
+            PluginSettings stored = Host.Settings(EngineName.Tencet);
+            IWebProxy proxy = WebRequest.DefaultWebProxy;
+            WebRequest.DefaultWebProxy = new Host.FirstRequestOnlyProxy(proxy);
+            try
+            {
+                Assert.Same(stored, EditOptions(environment, stored, notes, "alice", "secret", "acme"));
+            }
+            finally
+            {
+                WebRequest.DefaultWebProxy = proxy;
+            }
+            Assert.NotEqual("The orangization not existed", Assert.Single(notes));
+            Assert.Equal(0, environment.AvailabilityChanges);
         }
 
         [Fact]
