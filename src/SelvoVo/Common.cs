@@ -19,7 +19,7 @@ namespace DemoMTPlugin
     public static class EngineName
     {
         public const string Baidu = "BAIDU(NMT)";
-        public const string Tencet = "TENCENT(NMT)";
+        public const string Tencent = "TENCENT(NMT)";
         /// <summary>
         /// Served through the organization's portal, which needs no keys.
         /// </summary>
@@ -33,7 +33,7 @@ namespace DemoMTPlugin
         /// <summary>
         /// The engine names in the options dialog's order.
         /// </summary>
-        public static readonly List<string> enginelist = new List<string> { EngineName.Baidu, EngineName.Tencet, EngineName.Aloe };
+        public static readonly List<string> enginelist = new List<string> { EngineName.Baidu, EngineName.Tencent, EngineName.Aloe };
 
         private static readonly JavaScriptSerializer serializer = new JavaScriptSerializer();
 

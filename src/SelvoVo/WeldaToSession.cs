@@ -120,7 +120,7 @@ namespace SelvoVo
                                 task.Wait();
                                 innerInputList = task.Result;
                             }
-                            else if (options.GeneralSettings.Engine == EngineName.Tencet)
+                            else if (options.GeneralSettings.Engine == EngineName.Tencent)
                             {
 
                                 var task = Common.mt_Tencent(dividedLists[j], srcLangCode, trgLangCode, options.SecureSettings.TENCENT_APP_ID, options.SecureSettings.TENCENT_SECRET_ID, options.SecureSettings.TENCENT_SECRET_KEY);

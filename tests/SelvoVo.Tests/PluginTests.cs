@@ -33,7 +33,7 @@ namespace SelvoVo.Tests
 
         [Theory]
         [InlineData(EngineName.Baidu, "jp")]
-        [InlineData(EngineName.Tencet, "ja")]
+        [InlineData(EngineName.Tencent, "ja")]
         [InlineData(EngineName.Aloe, "ja")]
         public void Batch_TranslatesEverySegmentInPlaceWithTheMappedCodes(string engineName, string code)
         {
@@ -48,7 +48,7 @@ namespace SelvoVo.Tests
 
         [Theory]
         [InlineData(EngineName.Baidu, "acme", "54001 Invalid Sign")]
-        [InlineData(EngineName.Tencet, "acme", "AuthFailure.SignatureFailure")]
+        [InlineData(EngineName.Tencent, "acme", "AuthFailure.SignatureFailure")]
         [InlineData(EngineName.Aloe, "nobody", "Organization not found")]
         public void Batch_ServiceErrorLandsOnEverySlot(string engineName, string organization, string error)
         {
@@ -62,7 +62,7 @@ namespace SelvoVo.Tests
         public void Lookup_SendsTextToTheServiceAndNotEmptyText()
         {
             var notes = new List<string>();
-            ISession session = Host.Engine(Host.Settings(EngineName.Tencet), "eng", "fre", notes).CreateLookupSession();
+            ISession session = Host.Engine(Host.Settings(EngineName.Tencent), "eng", "fre", notes).CreateLookupSession();
             Assert.Equal("[fr] Hello", session.TranslateCorrectSegment(SegmentBuilder.CreateFromTrimmedStringAndITags("Hello", null), null, null).Translation.PlainText);
             Assert.Equal("", session.TranslateCorrectSegment(SegmentBuilder.CreateFromTrimmedStringAndITags(" ", null), null, null).Translation.PlainText);
         }
@@ -122,7 +122,7 @@ namespace SelvoVo.Tests
         {
             var notes = new List<string>();
             var environment = new Host.Environment();
-            PluginSettings stored = Host.Settings(EngineName.Tencet);
+            PluginSettings stored = Host.Settings(EngineName.Tencent);
             PluginSettings returned = EditOptions(environment, stored, notes, user, password, organization);
             Assert.Equal(note, Assert.Single(notes));
             Assert.Same(stored, returned);
@@ -134,7 +134,7 @@ namespace SelvoVo.Tests
         {
             var notes = new List<string>();
             var environment = new Host.Environment();
-            PluginSettings stored = Host.Settings(EngineName.Tencet);
+            PluginSettings stored = Host.Settings(EngineName.Tencent);
             IWebProxy proxy = WebRequest.DefaultWebProxy;
             WebRequest.DefaultWebProxy = new Host.FirstRequestOnlyProxy(proxy);
             try
