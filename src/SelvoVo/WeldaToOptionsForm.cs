@@ -40,7 +40,7 @@ namespace SelvoVo
         private System.Windows.Forms.Button btnCancel;
         private System.Windows.Forms.ComboBox cbFormattingTags;
         private System.Windows.Forms.Label lblTagsFormatting;
-        private System.Windows.Forms.Label label1;
+        private System.Windows.Forms.Label lblEngine;
         private System.Windows.Forms.ComboBox cbEngine;
         private System.Windows.Forms.Label lblOrganization;
         private System.Windows.Forms.TextBox tbOrganization;
@@ -143,9 +143,9 @@ namespace SelvoVo
                 AuthReq.UserAgent = null;
                 AuthReq.Timeout = 10000;
                 string retString;
-                using (HttpWebResponse tencentResp = (HttpWebResponse)AuthReq.GetResponse())
+                using (HttpWebResponse AuthResp = (HttpWebResponse)AuthReq.GetResponse())
                 {
-                    Stream stream = tencentResp.GetResponseStream();
+                    Stream stream = AuthResp.GetResponseStream();
                     StreamReader myStreamReader = new StreamReader(stream, Encoding.GetEncoding("UTF-8"));
                     retString = myStreamReader.ReadToEnd();
                     myStreamReader.Close();
@@ -239,7 +239,7 @@ namespace SelvoVo
             this.btnCancel = new System.Windows.Forms.Button();
             this.cbFormattingTags = new System.Windows.Forms.ComboBox();
             this.lblTagsFormatting = new System.Windows.Forms.Label();
-            this.label1 = new System.Windows.Forms.Label();
+            this.lblEngine = new System.Windows.Forms.Label();
             this.cbEngine = new System.Windows.Forms.ComboBox();
             this.lblOrganization = new System.Windows.Forms.Label();
             this.tbOrganization = new System.Windows.Forms.TextBox();
@@ -322,14 +322,14 @@ namespace SelvoVo
             this.lblTagsFormatting.Text = "Formatting tags delievered: ";
             this.lblTagsFormatting.Visible = false;
             // 
-            // label1
+            // lblEngine
             // 
-            this.label1.AutoSize = true;
-            this.label1.Location = new System.Drawing.Point(8, 134);
-            this.label1.Name = "label1";
-            this.label1.Size = new System.Drawing.Size(47, 12);
-            this.label1.TabIndex = 6;
-            this.label1.Text = "Engine :";
+            this.lblEngine.AutoSize = true;
+            this.lblEngine.Location = new System.Drawing.Point(8, 134);
+            this.lblEngine.Name = "lblEngine";
+            this.lblEngine.Size = new System.Drawing.Size(47, 12);
+            this.lblEngine.TabIndex = 6;
+            this.lblEngine.Text = "Engine :";
             // 
             // cbEngine
             // 
@@ -370,7 +370,7 @@ namespace SelvoVo
             this.Controls.Add(this.tbOrganization);
             this.Controls.Add(this.lblOrganization);
             this.Controls.Add(this.cbEngine);
-            this.Controls.Add(this.label1);
+            this.Controls.Add(this.lblEngine);
             this.Controls.Add(this.lblTagsFormatting);
             this.Controls.Add(this.cbFormattingTags);
             this.Controls.Add(this.btnCancel);
