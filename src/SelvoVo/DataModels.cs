@@ -170,7 +170,7 @@ namespace SelvoVo
             if (string.IsNullOrEmpty(localeText))
             {
                 // 回退机制:如果没有找到本地化文本,使用默认文本
-                localeText = defaultTexts[key]; // 假设 defaultTexts 是一个包含默认文本的字典
+                localeText = defaultTexts[key];
             }
 
             return localeText;

@@ -152,7 +152,7 @@ namespace SelvoVo
                     stream.Close();
                 }
 
-                Auth_Return tmpdata = (Auth_Return)JSSerializer.Deserialize<Auth_Return>(retString);
+                Auth_Return tmpdata = JSSerializer.Deserialize<Auth_Return>(retString);
                 if (tmpdata.Activation != null)
                 {
                     if (tmpdata.Activation == "Y")
