@@ -1,5 +1,5 @@
 using MemoQ.Addins.Common.Framework;
-using MemoQ.Addins.Common.DataStructs;
+using MemoQ.Addins.Common.DataStructures;
 using System.Windows.Forms;
 
 namespace SelvoVo

@@ -59,5 +59,4 @@ namespace MemoQ.Addins.Common.Utils
 // Namespaces only named in usings of the plug-in.
 namespace MemoQ.Addins.Common.ServerInterfaces { internal class Placeholder { } }
 namespace MemoQ.Addins.Common.ControlFramework { internal class Placeholder { } }
-namespace MemoQ.Addins.Common.DataStructs { internal class Placeholder { } }
 namespace MemoQ.Addins.Common.Localization { internal class Placeholder { } }
